@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using Xunit;
+
+// The engine stand-in and the notification center hold static state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class NotificationCenterTests {
+
+	private NotificationCenter center = new NotificationCenter();
+	private List<string> heard = new List<string>();
+
+	private void Hear(Notification note) {
+		heard.Add("heard " + note.type);
+	}
+
+	[Fact]
+	public void PostReachesOnlyTheListenersOfItsType() {
+		center.addListener(Hear, NotificationType.OnSpeedUp);
+		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
+		center.postNotification(new FloatNotification(NotificationType.OnSpeedUp, 2));
+		Assert.Equal(new[] { "heard OnSpeedUp" }, heard);
+	}
+
+	[Fact]
+	public void ListenerRemovedWithANewDelegateHearsNothingMore() {
+		center.addListener(new OnNotificationDelegate(Hear), NotificationType.OnSpawnEnemy);
+		center.removeListener(new OnNotificationDelegate(Hear), NotificationType.OnSpawnEnemy);
+		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
+		Assert.Empty(heard);
+	}
+
+	[Fact]
+	public void ListenerThatChangesTheListenersDuringAPostDoesNotBreakIt() {
+		OnNotificationDelegate swap = null;
+		swap = note => {
+			center.removeListener(swap, note.type);
+			center.addListener(added => heard.Add("added"), note.type);
+		};
+		center.addListener(swap, NotificationType.OnSpawnEnemy);
+		center.addListener(Hear, NotificationType.OnSpawnEnemy);
+		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
+		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
+		Assert.Equal(new[] { "heard OnSpawnEnemy", "heard OnSpawnEnemy", "added" }, heard);
+	}
+}
