@@ -52,17 +52,9 @@ public delegate void OnNotificationDelegate(Notification note);
 /// </summary>
 public class NotificationCenter {
 
-	private static NotificationCenter instance;
+	public static readonly NotificationCenter defaultCenter = new NotificationCenter();
 
 	private Dictionary<NotificationType, List<OnNotificationDelegate>> listeners = new Dictionary<NotificationType, List<OnNotificationDelegate>>();
-
-	public static NotificationCenter defaultCenter {
-		get {
-			if (instance == null)
-				instance = new NotificationCenter();
-			return instance;
-		}
-	}
 
 	public void addListener(OnNotificationDelegate listener, NotificationType type) {
 		if (!listeners.ContainsKey(type))

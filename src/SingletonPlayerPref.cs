@@ -3,18 +3,10 @@
 /// </summary>
 public class SingletonPlayerPref {
 
-	private static SingletonPlayerPref instance;
+	public static readonly SingletonPlayerPref Instance = new SingletonPlayerPref();
 
 	/// <summary>
 	/// Whether a screen fades in; true until a screen turns it off.
 	/// </summary>
 	public bool ShouldFadeIn = true;
-
-	public static SingletonPlayerPref Instance {
-		get {
-			if (instance == null)
-				instance = new SingletonPlayerPref();
-			return instance;
-		}
-	}
 }

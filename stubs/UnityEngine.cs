@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.dll), which can't be had here. It holds only what the
-// scripts in src/ and the example host call: objects, components, activity and messages as Unity
-// hands them out, and a plain physics step; nothing is rendered. The game only ever uses the
+// Stand-in for the Unity engine, which can't be had here: only what the scripts in src/ and the
+// example host call, with a plain physics step and no rendering. The game only ever uses the
 // identity rotation and a 0° turn, so there is no rotation maths.
 using System.Collections;
 using System.Collections.Generic;
@@ -80,9 +79,7 @@ namespace UnityEngine {
 			return component;
 		}
 
-		public T GetComponent<T>() where T : Component {
-			return components.OfType<T>().FirstOrDefault();
-		}
+		public T GetComponent<T>() where T : Component { return components.OfType<T>().FirstOrDefault(); }
 
 		/// <summary>
 		/// The components of this object and its children, on active objects only, as in Unity.
@@ -91,9 +88,7 @@ namespace UnityEngine {
 			return Tree().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
 		}
 
-		public static GameObject Find(string name) {
-			return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-		}
+		public static GameObject Find(string name) { return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 
 		/// <summary>
 		/// Calls the method, private ones too, on each component that has it.
@@ -129,9 +124,7 @@ namespace UnityEngine {
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		public T GetComponent<T>() where T : Component {
-			return gameObject.GetComponent<T>();
-		}
+		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
 
 		/// <summary>
 		/// A copy of the component's fields, owned by another object.
@@ -143,8 +136,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class MonoBehaviour : Component {
-	}
+	public class MonoBehaviour : Component { }
 
 	/// <summary>
 	/// Position and place in the hierarchy; enumerating it gives its children, as in Unity.
@@ -165,16 +157,11 @@ namespace UnityEngine {
 			}
 		}
 
-		public Vector3 TransformDirection(Vector3 direction) {
-			return direction;
-		}
+		public Vector3 TransformDirection(Vector3 direction) { return direction; }
 
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-		}
+		public void Rotate(Vector3 axis, float angle, Space relativeTo) { }
 
-		public IEnumerator GetEnumerator() {
-			return children.GetEnumerator();
-		}
+		public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
 
 		internal override Component Copy(GameObject owner) {
 			Transform copy = (Transform)base.Copy(owner);
@@ -250,11 +237,7 @@ namespace UnityEngine {
 		/// The renderer's own material, made on first use.
 		/// </summary>
 		public Material material {
-			get {
-				if (ownMaterial == null)
-					ownMaterial = new Material();
-				return ownMaterial;
-			}
+			get { return ownMaterial ?? (ownMaterial = new Material()); }
 		}
 
 		internal override Component Copy(GameObject owner) {
@@ -268,23 +251,17 @@ namespace UnityEngine {
 		public Texture mainTexture;
 	}
 
-	public class Texture : Object {
-	}
+	public class Texture : Object { }
 
-	public class Texture2D : Texture {
-	}
+	public class Texture2D : Texture { }
 
 	public class Animator : Component {
 
 		private Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-		public void SetBool(string name, bool value) {
-			bools[name] = value;
-		}
+		public void SetBool(string name, bool value) { bools[name] = value; }
 
-		public bool GetBool(string name) {
-			return bools.GetValueOrDefault(name);
-		}
+		public bool GetBool(string name) { return bools.GetValueOrDefault(name); }
 
 		internal override Component Copy(GameObject owner) {
 			Animator copy = (Animator)base.Copy(owner);
@@ -297,9 +274,7 @@ namespace UnityEngine {
 
 		public bool isPlaying { get; private set; }
 
-		public void Play() {
-			isPlaying = true;
-		}
+		public void Play() { isPlaying = true; }
 	}
 
 	public struct Vector3 {
@@ -316,25 +291,15 @@ namespace UnityEngine {
 			this.z = z;
 		}
 
-		public static float Dot(Vector3 a, Vector3 b) {
-			return a.x * b.x + a.y * b.y + a.z * b.z;
-		}
+		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 
-		public static float Distance(Vector3 a, Vector3 b) {
-			return (float)System.Math.Sqrt(Dot(a - b, a - b));
-		}
+		public static float Distance(Vector3 a, Vector3 b) { return (float)System.Math.Sqrt(Dot(a - b, a - b)); }
 
-		public static Vector3 operator +(Vector3 a, Vector3 b) {
-			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-		}
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 
-		public static Vector3 operator -(Vector3 a, Vector3 b) {
-			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		}
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 
-		public static Vector3 operator *(Vector3 a, float d) {
-			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 	}
 
 	public struct Quaternion {
@@ -359,9 +324,7 @@ namespace UnityEngine {
 
 	public static class Mathf {
 
-		public static float Lerp(float a, float b, float t) {
-			return a + (b - a) * System.Math.Clamp(t, 0f, 1f);
-		}
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * System.Math.Clamp(t, 0f, 1f); }
 	}
 
 	public static class Random {
@@ -371,9 +334,7 @@ namespace UnityEngine {
 		/// <summary>
 		/// A whole number from min up to, but not including, max.
 		/// </summary>
-		public static int Range(int min, int max) {
-			return source.Next(min, max);
-		}
+		public static int Range(int min, int max) { return source.Next(min, max); }
 	}
 
 	public static class Application {
@@ -387,8 +348,6 @@ namespace UnityEngine {
 		/// <summary>
 		/// Records the request; the host loads the level.
 		/// </summary>
-		public static void LoadLevel(string name) {
-			loadedLevelName = name;
-		}
+		public static void LoadLevel(string name) { loadedLevelName = name; }
 	}
 }

@@ -14,19 +14,13 @@ public class NotificationCenterTests {
 	}
 
 	[Fact]
-	public void PostReachesOnlyTheListenersOfItsType() {
-		center.addListener(Hear, NotificationType.OnSpeedUp);
+	public void PostReachesOnlyTheListenersOfItsTypeUntilANewDelegateRemovesThem() {
+		center.addListener(new OnNotificationDelegate(Hear), NotificationType.OnSpeedUp);
 		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
-		center.postNotification(new FloatNotification(NotificationType.OnSpeedUp, 2));
+		center.postNotification(new Notification(NotificationType.OnSpeedUp));
+		center.removeListener(new OnNotificationDelegate(Hear), NotificationType.OnSpeedUp);
+		center.postNotification(new Notification(NotificationType.OnSpeedUp));
 		Assert.Equal(new[] { "heard OnSpeedUp" }, heard);
-	}
-
-	[Fact]
-	public void ListenerRemovedWithANewDelegateHearsNothingMore() {
-		center.addListener(new OnNotificationDelegate(Hear), NotificationType.OnSpawnEnemy);
-		center.removeListener(new OnNotificationDelegate(Hear), NotificationType.OnSpawnEnemy);
-		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
-		Assert.Empty(heard);
 	}
 
 	[Fact]
