@@ -204,9 +204,10 @@ namespace UnityEngine {
 			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) {
 				Vector3 toBody = body.transform.position - origin;
 				float along = Vector3.Dot(toBody, direction) / Vector3.Distance(Vector3.zero, direction);
-				float offSquared = Vector3.Dot(toBody, toBody) - along * along;
-				float enter = along - (float)System.Math.Sqrt(0.25f - offSquared);
-				if (Vector3.Dot(toBody, toBody) > 0.25f && along > 0 && offSquared <= 0.25f && enter <= maxDistance) {
+				float squared = Vector3.Dot(toBody, toBody);
+				// NaN, which compares false, where the line passes the sphere by.
+				float enter = along - (float)System.Math.Sqrt(0.25f - (squared - along * along));
+				if (squared > 0.25f && along > 0 && enter <= maxDistance) {
 					maxDistance = enter;
 					hitInfo.transform = body.transform;
 				}
