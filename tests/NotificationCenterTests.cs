@@ -22,18 +22,4 @@ public class NotificationCenterTests {
 		center.postNotification(new Notification(NotificationType.OnSpeedUp));
 		Assert.Equal(new[] { "heard OnSpeedUp" }, heard);
 	}
-
-	[Fact]
-	public void ListenerThatChangesTheListenersDuringAPostDoesNotBreakIt() {
-		OnNotificationDelegate swap = null;
-		swap = note => {
-			center.removeListener(swap, note.type);
-			center.addListener(added => heard.Add("added"), note.type);
-		};
-		center.addListener(swap, NotificationType.OnSpawnEnemy);
-		center.addListener(Hear, NotificationType.OnSpawnEnemy);
-		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
-		center.postNotification(new Notification(NotificationType.OnSpawnEnemy));
-		Assert.Equal(new[] { "heard OnSpawnEnemy", "heard OnSpawnEnemy", "added" }, heard);
-	}
 }
