@@ -55,18 +55,29 @@ public class EnemyBehaviour : MonoBehaviour {
 		lastEnemyPos = transform.position;
 	}
 
-	void OnEnable() {
-		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnTouchedScreen), NotificationType.OnTouchedScreen);
+	// Speed-ups are heard in the pool too, so a spawned bike's hit speeds and increment keep up.
+	void Awake() {
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnSpeedUp), NotificationType.OnSpeedUp);
+	}
+
+	void OnEnable() {
+		// A spawn starts afresh: the speed the pool hands in already holds any pending speed-up.
+		CanIncrementSpeed = false;
+		timeForSpeed = 0;
+		timeForStop = 0;
+		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnTouchedScreen), NotificationType.OnTouchedScreen);
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnPlayerDestroyed), NotificationType.OnPlayerDestroyed);
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnPlayerHitFromBack), NotificationType.OnPlayerHitFromBack);
 	}
 
 	void OnDisable() {
 		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnTouchedScreen), NotificationType.OnTouchedScreen);
-		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnSpeedUp), NotificationType.OnSpeedUp);
 		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnPlayerDestroyed), NotificationType.OnPlayerDestroyed);
 		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnPlayerHitFromBack), NotificationType.OnPlayerHitFromBack);
+	}
+
+	void OnDestroy() {
+		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnSpeedUp), NotificationType.OnSpeedUp);
 	}
 	
 	/// <summary>
@@ -208,6 +219,7 @@ public class EnemyBehaviour : MonoBehaviour {
 	
 	void OnPlayerDestroyed(Notification note) {
 		playerDestroyed = true;
+		timeForStop = 0;
 	}
 	
 	void OnPlayerHitFromBack(Notification note) {

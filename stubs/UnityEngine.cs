@@ -13,12 +13,15 @@ namespace UnityEngine {
 		public string name;
 
 		/// <summary>
-		/// Copies a GameObject with its children and components, placed at position.
+		/// Copies a GameObject with its children and components, placed at position, awake and active.
 		/// </summary>
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			GameObject copy = ((GameObject)original).Copy(original.name + "(Clone)");
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
+			foreach (GameObject part in copy.Tree())
+				part.SendMessage("Awake");
+			copy.SetActive(true);
 			return copy;
 		}
 

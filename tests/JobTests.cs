@@ -126,6 +126,9 @@ public class JobTests {
 		Assert.True(host.Bikes[0].activeSelf);
 		Assert.Equal(RigidbodyConstraints.FreezeRotation, body.constraints);
 		Assert.False(body.useGravity);
+		Run("post OnSpeedUp 5", "send 0 OnBecameInvisible", "post OnSpeedUp 5", "post OnSpawnMultipleEnemies", "tick 60", "post OnPlayerHitFromBack", "tick 51");
+		Assert.All(host.Bikes.Take(2), b => Assert.Equal(15, b.GetComponent<EnemyBehaviour>().FinalSpeed, 1));
+		Assert.Equal(20, Bike(0).Speed);
 	}
 
 	[Fact]
