@@ -203,13 +203,13 @@ public class EnemyBehaviour : MonoBehaviour {
 	}
 	
 	void OnTouchedScreen(Notification note) {
-		BoolNotification test = note as BoolNotification;
-		touchedScreen = test.varBool;
+		BoolNotification touch = note as BoolNotification;
+		touchedScreen = touch.varBool;
 	}
 	
 	void OnSpeedUp(Notification note) {
-		FloatNotification test = note as FloatNotification;
-		SpeedIncrement = test.varFloat;
+		FloatNotification speedUp = note as FloatNotification;
+		SpeedIncrement = speedUp.varFloat;
 		// Hit target speeds grow with every speed-up so a hit never slows a bike below the current
 		// pace.
 		backHitSpeed = backHitSpeed + SpeedIncrement;

@@ -92,13 +92,13 @@ public class EnemyPool : MonoBehaviour {
 	}
 	
 	void OnSpeedUp(Notification note) {
-		FloatNotification test = note as FloatNotification;
-		EnemiesActualSpeed = EnemiesActualSpeed + test.varFloat;
+		FloatNotification speedUp = note as FloatNotification;
+		EnemiesActualSpeed = EnemiesActualSpeed + speedUp.varFloat;
 	}
 	
 	void OnTouchedScreen(Notification note) {
-		BoolNotification test = note as BoolNotification;
-		ActualTouchScreen = test.varBool;
+		BoolNotification touch = note as BoolNotification;
+		ActualTouchScreen = touch.varBool;
 	}
 	
 	void ConfigureEnemy(int enemyIndex, int enemyTexture, int enemyPosition) {
