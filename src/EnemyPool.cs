@@ -22,10 +22,10 @@ public class EnemyPool : MonoBehaviour {
 
 	void Start () {
 		Enemies = new GameObject[PoolSize];
-		Transform desiredFatherPos = GameObject.Find("GameLogic").transform;
+		Transform parent = GameObject.Find("GameLogic").transform;
 		for (int i = 0; i < PoolSize; i++) {
 			Enemies[i] = Instantiate(EnemyPrefab,Vector3.zero, Quaternion.identity) as GameObject;
-			Enemies[i].transform.parent = desiredFatherPos;
+			Enemies[i].transform.parent = parent;
 			Enemies[i].SetActive(false);
 		}
 
@@ -50,27 +50,27 @@ public class EnemyPool : MonoBehaviour {
 	}
 	
 	void OnPlaceEnemy(Notification note) {
-		int tempPos = -1;
+		int freeIndex = -1;
 		for (int indexEnemies = 0; indexEnemies < Enemies.Length; indexEnemies++) {
 			if (!Enemies[indexEnemies].activeInHierarchy) {
-				tempPos = indexEnemies;
+				freeIndex = indexEnemies;
 				break;
 			}
 		}
 		
-		if (tempPos >= 0)
-			ConfigureEnemy(tempPos, Random.Range(0, 4), Random.Range(0, PositionForEnemy.Length));
+		if (freeIndex >= 0)
+			ConfigureEnemy(freeIndex, Random.Range(0, 4), Random.Range(0, PositionForEnemy.Length));
 	}
 	
 	void OnPlaceMultipleEnemies(Notification note) {
-		int tempPos = -1;
-		int anotherTempPos = -1;
+		int freeIndex = -1;
+		int secondFreeIndex = -1;
 		for (int indexEnemies = 0; indexEnemies < Enemies.Length; indexEnemies++) {
 			if (!Enemies[indexEnemies].activeInHierarchy) {
-				if (tempPos < 0) 
-					tempPos = indexEnemies;
+				if (freeIndex < 0) 
+					freeIndex = indexEnemies;
 				else {
-					anotherTempPos = indexEnemies;
+					secondFreeIndex = indexEnemies;
 					break;
 				}
 			}
@@ -79,15 +79,15 @@ public class EnemyPool : MonoBehaviour {
 		// The second bike goes in a different lane: normally the next index, and past index 6 it
 		// wraps to lane 0 or 1. This assumes eight lane positions.
 		int excludePos = Random.Range(0, PositionForEnemy.Length);
-		if (tempPos >= 0)
-			ConfigureEnemy(tempPos, Random.Range(0, 4), excludePos);
-		if (anotherTempPos >= 0) {
+		if (freeIndex >= 0)
+			ConfigureEnemy(freeIndex, Random.Range(0, 4), excludePos);
+		if (secondFreeIndex >= 0) {
 			if (excludePos > 6)
 				excludePos = Random.Range(0, 2);
 			else if (excludePos <= 6)
 				excludePos++;
 			
-			ConfigureEnemy(anotherTempPos, Random.Range(0, 4), excludePos);
+			ConfigureEnemy(secondFreeIndex, Random.Range(0, 4), excludePos);
 		}
 	}
 	
