@@ -103,7 +103,7 @@ public class EnemyBehaviour : MonoBehaviour {
 
 	void FixedUpdate () {
 		if (!playerDestroyed) {
-			transform.rigidbody.AddForce(enemyDir, ForceMode.Acceleration);
+			rigidbody.AddForce(enemyDir, ForceMode.Acceleration);
 			
 			if (!playerHitBack && !returnToNormal) {
 				if (touchedScreen) {

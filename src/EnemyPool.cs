@@ -31,8 +31,7 @@ public class EnemyPool : MonoBehaviour {
 
 		// Reads the constraints of a fresh, never-hit instance so bikes thrown by Destroyed can be
 		// restored on reuse.
-		Rigidbody originalRB = Enemies[0].GetComponent<Rigidbody>();
-		originalConstraints = originalRB.constraints;
+		originalConstraints = Enemies[0].GetComponent<Rigidbody>().constraints;
 
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnPlaceEnemy), NotificationType.OnSpawnEnemy);
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnSpeedUp), NotificationType.OnSpeedUp);
