@@ -162,7 +162,7 @@ public class EnemyBehaviour : MonoBehaviour {
 					// than linear.
 					FinalSpeed = Mathf.Lerp(FinalSpeed, backHitSpeed, timeForStop);
 					rigidbody.velocity = enemyDir;
-				} else if (timeForStop >= TIME_THRESHOLD) {
+				} else {
 					playerHitBack = false;
 					returnToNormal = true;
 					timeForStop = 0;

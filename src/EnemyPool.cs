@@ -83,7 +83,7 @@ public class EnemyPool : MonoBehaviour {
 		if (secondFreeIndex >= 0) {
 			if (excludePos > 6)
 				excludePos = Random.Range(0, 2);
-			else if (excludePos <= 6)
+			else
 				excludePos++;
 			
 			ConfigureEnemy(secondFreeIndex, Random.Range(0, 4), excludePos);
