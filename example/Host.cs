@@ -125,11 +125,11 @@ public class Host {
 	private void BuildGamePlay() {
 		GameLogic = new GameObject("GameLogic");
 		EnemyPool pool = GameLogic.AddComponent<EnemyPool>();
-		for (int i = 0; i < 8; i++) {
+		for (int i = 0; i < pool.PositionForEnemy.Length; i++) {
 			pool.PositionForEnemy[i] = new GameObject("Lane " + i).transform;
 			pool.PositionForEnemy[i].position = new Vector3(2 * i - 7, 0, 60);
 		}
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < pool.EnemyRidersTextures.Length; i++) {
 			pool.EnemyRidersTextures[i] = new Texture2D { name = "rider" + i };
 			pool.EnemySuperbikesTextures[i] = new Texture2D { name = "bike" + i };
 		}

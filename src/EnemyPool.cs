@@ -58,7 +58,7 @@ public class EnemyPool : MonoBehaviour {
 		}
 		
 		if (freeIndex >= 0)
-			ConfigureEnemy(freeIndex, Random.Range(0, 4), Random.Range(0, PositionForEnemy.Length));
+			ConfigureEnemy(freeIndex, Random.Range(0, EnemyRidersTextures.Length), Random.Range(0, PositionForEnemy.Length));
 	}
 	
 	void OnPlaceMultipleEnemies(Notification note) {
@@ -79,14 +79,14 @@ public class EnemyPool : MonoBehaviour {
 		// wraps to lane 0 or 1. This assumes eight lane positions.
 		int excludePos = Random.Range(0, PositionForEnemy.Length);
 		if (freeIndex >= 0)
-			ConfigureEnemy(freeIndex, Random.Range(0, 4), excludePos);
+			ConfigureEnemy(freeIndex, Random.Range(0, EnemyRidersTextures.Length), excludePos);
 		if (secondFreeIndex >= 0) {
 			if (excludePos > 6)
 				excludePos = Random.Range(0, 2);
 			else
 				excludePos++;
 			
-			ConfigureEnemy(secondFreeIndex, Random.Range(0, 4), excludePos);
+			ConfigureEnemy(secondFreeIndex, Random.Range(0, EnemyRidersTextures.Length), excludePos);
 		}
 	}
 	
